@@ -9,7 +9,7 @@ using GTA.Native;
 
 public class ZenterixMotelsV2 : Script
 {
-    private string configFilePath = "scripts\\ZenterixMotelsReduxConfig.ini";
+    private string configFilePath = "scripts/ZenterixMotelsReduxConfig.ini";
     private List<Motel> motels = new List<Motel>();
     private List<Blip> motelBlips = new List<Blip>(); // Store blips
     private List<Vector3> activeMarkers = new List<Vector3>(); // Store marker locations
@@ -79,9 +79,6 @@ public class ZenterixMotelsV2 : Script
                 // more than once, the last value wins.
                 foreach (var innerLine in lines)
                 {
-                    // hasCell is read during the same pass that reads the door and bed. So
-                    // MotelCell{n} must come before MotelDoor{n} and MotelBed{n} in the file, or
-                    // the wrong one of the two is kept.
                     if (innerLine.StartsWith($"MotelCell{currentMotelIndex}="))
                     {
                         hasCell = innerLine.Contains("true");
@@ -90,7 +87,7 @@ public class ZenterixMotelsV2 : Script
                     {
                         desk = ParseVector3(innerLine);
                     }
-                    else if (hasCell && innerLine.StartsWith($"MotelDoor{currentMotelIndex}="))
+                    else if (innerLine.StartsWith($"MotelDoor{currentMotelIndex}="))
                     {
                         door = ParseVector3(innerLine);
                     }
@@ -116,8 +113,8 @@ public class ZenterixMotelsV2 : Script
             }
         }
 
-        // Create blips after loading all motels
-        foreach (var motel in motels)
+        // Create blips after loading all motels, when ShowBlips is on
+        foreach (var motel in showBlips ? motels : new List<Motel>())
         {
             Blip blip = World.CreateBlip(motel.DeskCoords);
             blip.Sprite = (BlipSprite)374; // Custom sprite
@@ -184,7 +181,7 @@ public class ZenterixMotelsV2 : Script
                     UpdateMarkers(motel.DeskCoords, motel.DoorCoords);
                 }
 
-                else if (Game.IsControlJustPressed(GTA.Control.Context) && !motel.HasPurchasedRoom && Game.Player.Character.Money < motel.Price)
+                else if (Game.IsControlJustPressed(GTA.Control.Context) && !motel.HasPurchasedRoom && Game.Player.Money < motel.Price)
                 {
                     GTA.UI.Notification.PostTicker("You do not have enough money for a room here!", true, false);
                 }
@@ -210,6 +207,7 @@ public class ZenterixMotelsV2 : Script
                 {
                     MLOSleepAnimation(motel.BedCoords,motel);
                 }
+                break;
             }
         }
 
@@ -297,10 +295,10 @@ public class ZenterixMotelsV2 : Script
     // Helper: Parse Vector3 from line
     private Vector3 ParseVector3(string line)
     {
-        // A coordinate line must read "Key=x,y,z". float.Parse uses the current culture and throws
+        // A coordinate line must read "Key=x,y,z". float.Parse uses the invariant culture and throws
         // on fewer than three parts or on bad numbers.
         var parts = line.Split('=')[1].Trim().Split(',');
-        return new Vector3(float.Parse(parts[0]), float.Parse(parts[1]), float.Parse(parts[2]));
+        return new Vector3(float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture));
     }
 
     // Helper: Draw help text
@@ -452,7 +450,6 @@ public class ZenterixMotelsV2 : Script
 
         Game.Player.Character.Task.ClearAll();
 
-        hasSlept = true;
         // The rental is consumed by one sleep. The player must pay at the desk again to sleep here
         // again.
         motel.HasPurchasedRoom = false;
@@ -494,7 +491,7 @@ public class ZenterixMotelsV2 : Script
         Vector3 doorMarker = new Vector3(newLocation.X, newLocation.Y, newLocation.Z - 1.0f);
         markerRefresh = true;
         // Remove the old marker for the desk
-        activeMarkers.Remove(oldLocation);
+        activeMarkers.Remove(new Vector3(oldLocation.X, oldLocation.Y, oldLocation.Z - 1.0f));
 
         // Add the new marker for the door
         activeMarkers.Add(doorMarker);
