@@ -39,6 +39,7 @@ public class ZenterixMotelsV2 : Script
         Tick += OnTick;
         KeyUp += OnKeyUp;
         KeyDown += OnKeyDown;
+        Aborted += OnAborted;
     }
 
     // Load the configuration file
@@ -177,8 +178,11 @@ public class ZenterixMotelsV2 : Script
                         motel.DoorCoords = motel.DoorCoords;
                     }
                     // The marker list changes from the desk position to the door position once a
-                    // room is bought.
-                    UpdateMarkers(motel.DeskCoords, motel.DoorCoords);
+                    // cell room is bought. A room without a cell has no door to mark.
+                    if (motel.HasCell)
+                    {
+                        UpdateMarkers(motel.DeskCoords, motel.DoorCoords);
+                    }
                 }
 
                 else if (Game.IsControlJustPressed(GTA.Control.Context) && !motel.HasPurchasedRoom && Game.Player.Money < motel.Price)
@@ -290,6 +294,16 @@ public class ZenterixMotelsV2 : Script
 
     private void OnKeyUp(object sender, KeyEventArgs e)
     {
+    }
+
+    // The blips stay on the map after the script stops, so they are deleted here or a reload
+    // would add them twice
+    private void OnAborted(object sender, EventArgs e)
+    {
+        foreach (var blip in motelBlips)
+        {
+            blip.Delete();
+        }
     }
 
     // Helper: Parse Vector3 from line

@@ -14,6 +14,7 @@ namespace GTA
         public event EventHandler Tick;
         public event KeyEventHandler KeyDown;
         public event KeyEventHandler KeyUp;
+        public event EventHandler Aborted;
 
         // The host's part of one frame: E pressed in it or not, then Tick, then the frame ends
         public void RunFrame(bool pressE)
@@ -144,6 +145,13 @@ namespace GTA
         public bool IsHiddenOnLegend { get; set; }
         public string Name { get; set; }
 
+        // Takes the blip off the map
+        public void Delete()
+        {
+            World.blips.Remove(this);
+            Console.WriteLine($"Removed: {this}");
+        }
+
         public override string ToString()
         {
             return $"Blip \"{Name}\" at {position}: sprite {(int)Sprite}, colour {(int)Color}, {(IsShortRange ? "short" : "long")} range, {(IsHiddenOnLegend ? "hidden from" : "on")} the legend";
@@ -157,7 +165,7 @@ namespace GTA
 
     public static class World
     {
-        private static readonly List<Blip> blips = new List<Blip>();
+        internal static readonly List<Blip> blips = new List<Blip>();
 
         public static TimeSpan CurrentTimeOfDay { get; set; }
 
