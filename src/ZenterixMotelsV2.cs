@@ -175,7 +175,6 @@ public class ZenterixMotelsV2 : Script
 
                     if (motel.HasCell)
                     {
-                        motel.DoorCoords = motel.DoorCoords;
                         // The marker list changes from the desk position to the door position once a
                         // cell room is bought. A room without a cell has no door to mark.
                         UpdateMarkers(motel.DeskCoords, motel.DoorCoords);
