@@ -198,7 +198,7 @@ public class ZenterixMotelsV2 : Script
                 }
                 break;
             }
-            else if (!motel.HasCell && motel.HasPurchasedRoom && Vector3.Distance(playerPos, motel.BedCoords) <= 2.0f)
+            else if (!motel.HasCell && motel.HasPurchasedRoom && Vector3.Distance(playerPos, motel.BedCoords) <= bedRadius)
             {
                 isNearMotel = true;
                 DrawHelpText("Press ~INPUT_CONTEXT~ to sleep.");
