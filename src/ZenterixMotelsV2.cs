@@ -251,9 +251,9 @@ public class ZenterixMotelsV2 : Script
                 DrawHelpText("Press ~INPUT_CONTEXT~ to Exit Room");
                 if (Game.IsControlJustPressed(GTA.Control.Context))
                 {
-                    // FadeScreen blocks for the full fade, so the teleport below happens while the
+                    // FadeScreenOut blocks for the full fade, so the teleport below happens while the
                     // screen is black.
-                    FadeScreen(2000);
+                    FadeScreenOut(2000);
                     // enteredFromDoorLocation is set by EnterCellRoom, so the exit only works
                     // after entering through a door.
                     Game.Player.Character.Position = enteredFromDoorLocation.Value;
@@ -321,8 +321,8 @@ public class ZenterixMotelsV2 : Script
         Function.Call(Hash.END_TEXT_COMMAND_DISPLAY_HELP, 0, false, true, 2000);
     }
 
-    // Helper function to fade the screen
-    private void FadeScreen(int duration)
+    // Helper function to fade the screen out
+    private void FadeScreenOut(int duration)
     {
         Function.Call(Hash.DO_SCREEN_FADE_OUT, duration);
         Wait(duration);
@@ -338,7 +338,7 @@ public class ZenterixMotelsV2 : Script
     private void EnterCellRoom()
     {
         
-        FadeScreen(2000);
+        FadeScreenOut(2000);
         // The pre-teleport position is stored so the exit can return the player to the same door.
         enteredFromDoorLocation = Game.Player.Character.Position;
         
@@ -353,7 +353,7 @@ public class ZenterixMotelsV2 : Script
     // Sleep
     private void SleepInBed()
     {
-        FadeScreen(2000);
+        FadeScreenOut(2000);
 
         int currentHour = World.CurrentTimeOfDay.Hours;
         int wakeUpHour;
