@@ -231,7 +231,7 @@ public class ZenterixMotelsV2 : Script
                 // If the player presses the sleep button
                 if (Game.IsControlJustPressed(GTA.Control.Context))
                 {
-                    TestSleepAnimation();
+                    CellSleepAnimation();
                 }
             }
             else
@@ -380,7 +380,7 @@ public class ZenterixMotelsV2 : Script
         FadeScreenIn(2000);
     }
 
-    private void TestSleepAnimation()
+    private void CellSleepAnimation()
     {
         string animDict = "anim@mp_bedmid@left_var_04";
         string animClip = "f_getin_l_bighouse";
