@@ -467,7 +467,7 @@ public class ZenterixMotelsV2 : Script
 
     private void DrawMarkers()
     {
-        MarkerType arrowType = MarkerType.VerticalCylinder;
+        MarkerType markerType = MarkerType.VerticalCylinder;
         Vector3 direction = Vector3.Zero;
         Vector3 rotation = Vector3.Zero;
         Vector3 scale = new Vector3(1.0f, 1.0f, 1.0f);
@@ -488,7 +488,7 @@ public class ZenterixMotelsV2 : Script
             float distance = Vector3.Distance(playerPos, markerLocation);
             if (distance <= maxDistance)
             {
-                World.DrawMarker(arrowType, markerLocation, direction, rotation, scale, color, bobUpDown, rotate, faceCamera, dict, texture, drawOnEnts);
+                World.DrawMarker(markerType, markerLocation, direction, rotation, scale, color, bobUpDown, rotate, faceCamera, dict, texture, drawOnEnts);
             }
         }
     }
