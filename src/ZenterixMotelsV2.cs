@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using GTA;
@@ -308,7 +309,7 @@ public class ZenterixMotelsV2 : Script
         // A coordinate line must read "Key=x,y,z". float.Parse uses the invariant culture and throws
         // on fewer than three parts or on bad numbers.
         var parts = line.Split('=')[1].Trim().Split(',');
-        return new Vector3(float.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture));
+        return new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
     }
 
     // Helper: Draw help text
