@@ -116,15 +116,18 @@ public class ZenterixMotelsV2 : Script
         }
 
         // Create blips after loading all motels, when ShowBlips is on
-        foreach (var motel in showBlips ? motels : new List<Motel>())
+        if (showBlips)
         {
-            Blip blip = World.CreateBlip(motel.DeskCoords);
-            blip.Sprite = (BlipSprite)374; // Custom sprite
-            blip.Color = (BlipColor)0; // Custom color
-            blip.IsShortRange = true; // Makes the blip short-range
-            blip.IsHiddenOnLegend = false;
-            blip.Name = "Motel";
-            motelBlips.Add(blip); // Store the blip
+            foreach (var motel in motels)
+            {
+                Blip blip = World.CreateBlip(motel.DeskCoords);
+                blip.Sprite = (BlipSprite)374; // Custom sprite
+                blip.Color = (BlipColor)0; // Custom color
+                blip.IsShortRange = true; // Makes the blip short-range
+                blip.IsHiddenOnLegend = false;
+                blip.Name = "Motel";
+                motelBlips.Add(blip); // Store the blip
+            }
         }
 
         GTA.UI.Notification.PostTicker($"~y~Zenterix's Motel Redux Loaded: ~w~ShowMarkers: {showMarkers}, ShowBlips: {showBlips}, Motels: {motels.Count}", true, true);
